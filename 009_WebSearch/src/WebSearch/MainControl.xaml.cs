@@ -182,7 +182,7 @@ namespace WebSearch
                }
                catch { }
                _isExtended = false;
-               _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Minimized;
+               _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Normal;
             }
         }
         private void SearchDelayTimerTick(object sender, EventArgs e)
@@ -445,7 +445,7 @@ namespace WebSearch
                 }
                 catch { }
                 _isExtended = false;
-                _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Minimized;
+                _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Normal;
             }
         }
     }
