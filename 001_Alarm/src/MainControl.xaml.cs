@@ -247,8 +247,9 @@ namespace Alarm
         private void AlarmTimerTick(object sender, EventArgs e)
         {
             // Both sides use the same 12/24 conversion, so AlarmHours is compared on the scale the
-            // clock is read in.
-            if (_status == "on" && TimeDate.Time.Hour(_timeFormat) == AlarmHours && DateTime.Now.Minute == AlarmMinutes)
+            // clock is read in; in 12-hour mode the half of the day must match too.
+            if (_status == "on" && TimeDate.Time.Hour(_timeFormat) == AlarmHours && DateTime.Now.Minute == AlarmMinutes
+                && (_timeFormat != "12" || TimeDate.Time.TimeAP() == _ampm))
             {
                 // After a click the alarm stays silent for the rest of the matching minute.
                 if (!_isAlarmStopped)
@@ -265,11 +266,11 @@ namespace Alarm
                             Notification.Show(_comment, "Alarm");
                             if (_isCustome == "1")
                             {
-                                mediaPlayer.Source = new Uri(_settingsManager.Path + "alarm.wma", UriKind.Absolute);
+                                mediaPlayer.Source = new Uri(_tone);
                             }
                             else
                             {
-                                mediaPlayer.Source = new Uri(_tone);
+                                mediaPlayer.Source = new Uri(_settingsManager.Path + "alarm.wma", UriKind.Absolute);
                             }
                             mediaPlayer.Play();
                             _isStarted = true;
