@@ -1,0 +1,37 @@
+namespace MediaPlayer
+{
+    /// <summary>
+    /// A MediaPlayer that knows whether it is playing: Play, Pause and Stop keep _playing in step.
+    /// </summary>
+    public class BetterMediaPlayer : System.Windows.Media.MediaPlayer
+    {
+        public bool _playing = false;
+
+        public new void Play()
+        {
+            base.Play();
+            _playing = true;
+        }
+
+        public new void Pause()
+        {
+            base.Pause();
+            _playing = false;
+        }
+
+        public new void Stop()
+        {
+            base.Stop();
+            _playing = false;
+        }
+
+        /// <summary>
+        /// Stops and closes the current media, so the next Open starts clean.
+        /// </summary>
+        public void Reset()
+        {
+            Stop();
+            Close();
+        }
+    }
+}
