@@ -15,6 +15,7 @@ namespace Tiles.Tests
             IniFile file = new IniFile();
             file["MetroSidebar"]["timeFormat"] = "12";
             file["MetroSidebar"]["url"] = "http://a/?b=c";
+            file["Other"]["colon"] = "1";
             file.Save(path);
 
             IniFileSettings.CaseSensitive = false;
@@ -24,6 +25,8 @@ namespace Tiles.Tests
             Assert.Equal("http://a/?b=c", reader.GotoValue("url").Value);
             Assert.Null(reader.GotoValue("colon"));
             reader.Close();
+
+            Assert.Throws<FileNotFoundException>(() => new IniFileReader(path + ".missing"));
         }
 
         [Fact]
