@@ -26,12 +26,15 @@ namespace MediaPlayer
         }
 
         /// <summary>
-        /// Stops and closes the current media, so the next Open starts clean.
+        /// Stops and closes the current media, so the next Open starts clean. Close sets the
+        /// volume back to its default, so the volume is kept across it.
         /// </summary>
         public void Reset()
         {
+            double volume = Volume;
             Stop();
             Close();
+            Volume = volume;
         }
     }
 }

@@ -300,10 +300,10 @@ namespace MediaPlayer
         {
             try
             {
-                // Maps the click X to a percentage of a 165-pixel bar that starts 39 pixels from
-                // the control's left edge. For example, a click at X 121.5 gives (121.5 - 39) *
-                // 100 / 165 = 50. Clicks left of 39 give a negative percentage.
-                double width = ((e.GetPosition((IInputElement)this).X - 39) * 100) / 165;
+                // Maps the click X to a percentage of the 244-pixel bar that starts 10 pixels from
+                // the control's left edge. For example, a click at X 132 gives (132 - 10) *
+                // 100 / 244 = 50.
+                double width = ((e.GetPosition((IInputElement)this).X - 10) * 100) / 244;
                 // Seconds to seek to. For a 200-second track at 50 percent this gives 100. Reading
                 // NaturalDuration.TimeSpan throws when the media has no duration yet, and the
                 // catch below swallows that, so the click does nothing.
@@ -325,7 +325,6 @@ namespace MediaPlayer
                     StatusCurrent_txtbk.Text = mediaPlayer_ctrl.Position.Minutes.ToString("00") + ":" + mediaPlayer_ctrl.Position.Seconds.ToString("00");
 
                 // The bar width is taken from the control's left edge minus the 10-pixel margin.
-                // This is measured differently from the 39/165 mapping used for the seek above.
                 ProgressWidth = e.GetPosition((IInputElement)this).X - 10;
 
                 DoubleAnimation dblAnim = new DoubleAnimation();
@@ -354,13 +353,13 @@ namespace MediaPlayer
             if (mediaPlayer_ctrl != null)
             {
                 // True when the selected item is the last one, or when nothing is selected. For
-                // example, index 4 of 5 items gives 4 + 2 > 5. The player then reloads the current
-                // song and resets the display before PlayNext runs.
+                // example, index 4 of 5 items gives 4 + 2 > 5. The player then reloads the selected
+                // song, if any, and resets the display before PlayNext runs.
                 if (_listWindow.listbox_lstbx.SelectedIndex + 2 > _listWindow.listbox_lstbx.Items.Count)
                 {
                     mediaPlayer_ctrl.Reset();
-                    // This throws if nothing is selected, and the exception is not caught here.
-                    mediaPlayer_ctrl.Open(new Uri(((ISong)(((ListBoxItem)(_listWindow.listbox_lstbx.SelectedItem)).Tag)).path));
+                    if (_listWindow.listbox_lstbx.SelectedItem != null)
+                        mediaPlayer_ctrl.Open(new Uri(((ISong)(((ListBoxItem)(_listWindow.listbox_lstbx.SelectedItem)).Tag)).path));
                     Progress_rect.MinWidth = 0;
                     Progress_rect.Width = 0;
                     StatusCurrent_txtbk.Text = "00:00";
@@ -398,10 +397,9 @@ namespace MediaPlayer
         {
             try
             {
-                // Maps elapsed seconds onto a 244-pixel bar. The Hours part of the position is
-                // left out, so the width starts again from zero after each hour. For example, 100
-                // s of a 200 s track gives 122.
-                Progress_rect.Width = (mediaPlayer_ctrl.Position.Minutes * 60 + mediaPlayer_ctrl.Position.Seconds) * 244 / mediaPlayer_ctrl.NaturalDuration.TimeSpan.TotalSeconds;
+                // Maps elapsed seconds onto a 244-pixel bar. For example, 100 s of a 200 s track
+                // gives 122.
+                Progress_rect.Width = mediaPlayer_ctrl.Position.TotalSeconds * 244 / mediaPlayer_ctrl.NaturalDuration.TimeSpan.TotalSeconds;
 
                 if (mediaPlayer_ctrl.Position.Hours > 0)
                     StatusCurrent_txtbk.Text = mediaPlayer_ctrl.Position.Hours.ToString("00") + ":" + mediaPlayer_ctrl.Position.Minutes.ToString("00");

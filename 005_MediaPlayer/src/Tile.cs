@@ -23,8 +23,8 @@ namespace MediaPlayer
 
         public int LargeHeight()
         {
-            // Large_grd shows above 125.
-            return 264;
+            // Large_grd shows above 125; at 200 the volume overlay, moved 200 down, is fully hidden.
+            return 200;
         }
 
         public bool Separator()
