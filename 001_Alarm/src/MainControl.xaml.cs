@@ -115,9 +115,9 @@ namespace Alarm
             #region Circular Progress Bar
             try
             {
-                // Hours above 12 only reach here in 24-hour mode, e.g. 18 gives 18*360/24 = 270
-                // degrees; otherwise 3 gives 90.
-                if (AlarmHours > 12)
+                // In 24-hour mode the ring spans 24 hours, e.g. 18 gives 18*360/24 = 270 degrees;
+                // in 12-hour mode 3 gives 90.
+                if (_timeFormat == "24" && AlarmHours != 0)
                 {
                     CirculaHour_ctrl.Angle = AlarmHours * 360 / 24;
                 }

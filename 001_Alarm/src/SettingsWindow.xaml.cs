@@ -547,11 +547,12 @@ namespace Alarm
 
         /// <summary>
         /// Turns the shown 12-hour value into 24-hour form: 12 AM becomes 00, 3 PM becomes 15 and
-        /// 12 PM stays 12. The AM/PM buttons are disabled but keep their state.
+        /// 12 PM stays 12, only when the mode changes. The AM/PM buttons are disabled but keep
+        /// their state.
         /// </summary>
         private void Format24_rdbtn_Click(object sender, RoutedEventArgs e)
         {
-            if (Format24_rdbtn.IsChecked == true)
+            if (Format24_rdbtn.IsChecked == true && SettingsManagerTime_Format != 24)
             {
                 Format_stkpnl.IsEnabled = false;
                 SettingsManagerTime_Format = 24;
@@ -574,11 +575,11 @@ namespace Alarm
 
         /// <summary>
         /// Turns a 24-hour value into 12-hour form and sets AM/PM: 09 stays 09 AM, 15 becomes 03
-        /// PM, 12 is PM and 00 becomes 12 AM.
+        /// PM, 12 is PM and 00 becomes 12 AM, only when the mode changes.
         /// </summary>
         private void Format12_rdbtn_Click(object sender, RoutedEventArgs e)
         {
-            if (Format12_rdbtn.IsChecked == true)
+            if (Format12_rdbtn.IsChecked == true && SettingsManagerTime_Format != 12)
             {
                 Format_stkpnl.IsEnabled = true;
                 SettingsManagerTime_Format = 12;
