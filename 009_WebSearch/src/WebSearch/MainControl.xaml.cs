@@ -181,8 +181,12 @@ namespace WebSearch
                   uMainThread.Abort();
                }
                catch { }
-               _isExtended = false;
-               _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Normal;
+               // Only a maximized tile goes back to Normal; the recorded height is 0 before any Maximize.
+               if (_isExtended)
+               {
+                   _isExtended = false;
+                   _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Normal;
+               }
             }
         }
         private void SearchDelayTimerTick(object sender, EventArgs e)
@@ -361,15 +365,12 @@ namespace WebSearch
                         // results. The folder path is fetched again for every subdirectory.
                         if (!d.ToLower().Contains(sb.ToString().ToLower()))
                         {
-                            // The folder's files are searched here, and the recursive call
-                            // searches them again before walking the subfolders.
-                            SearchFiles(d, key, isPrograms);
+                            // The recursive call searches the folder's files, then its subfolders.
                             DirSearch(d, key, isPrograms, ignorePrograms);
                         }
                     }
                     else
                     {
-                        SearchFiles(d, key, isPrograms);
                         DirSearch(d, key, isPrograms, ignorePrograms);
                     }
                 }
@@ -444,8 +445,11 @@ namespace WebSearch
                     uMainThread.Abort();
                 }
                 catch { }
-                _isExtended = false;
-                _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Normal;
+                if (_isExtended)
+                {
+                    _isExtended = false;
+                    _settingsManager.TileState = MetroSidebarTile.SettingsManager.State.Normal;
+                }
             }
         }
     }
