@@ -57,6 +57,9 @@ namespace Pictures
             string windType = _settingsManager.GetSetting("windType");
             string state = _settingsManager.GetSetting("state");
             
+            // The saved interval is taken first, since the replay below saves it again.
+            if (!string.IsNullOrEmpty(interval1))
+                _interval = interval1;
 
             // State "1" means the week view was showing when settings were last saved; replaying
             // the slide restores it. Its completion handler saves settings again.
@@ -205,7 +208,8 @@ namespace Pictures
 
                 try
                 {
-                    // Each "weather" element maps to one record; a missing attribute throws here
+                    // Each "weather" element maps to one record, read from its "current" child
+                    // element; a missing attribute throws here
                     // and the shared catch below skips the rest of the update, leaving the
                     // previous values on screen.
                     var weathers = doc.Descendants("weather").Select(x => new
@@ -215,18 +219,18 @@ namespace Pictures
                     })
                     .Select(e => new
                     {
-                        temperature = e.xElement.Attribute("temperature").Value,
-                        skycode = e.xElement.Attribute("skycode").Value,
-                        skytext = e.xElement.Attribute("skytext").Value,
-                        date = e.xElement.Attribute("date").Value,
-                        day = e.xElement.Attribute("day").Value,
-                        shortday = e.xElement.Attribute("shortday").Value,
-                        observationtime = e.xElement.Attribute("observationtime").Value,
-                        observationpoint = e.xElement.Attribute("observationpoint").Value,
-                        feelslike = e.xElement.Attribute("feelslike").Value,
-                        humidity = e.xElement.Attribute("humidity").Value,
-                        windspeed = e.xElement.Attribute("windspeed").Value,
-                        winddisplay = e.xElement.Attribute("winddisplay").Value
+                        temperature = e.aElement.Attribute("temperature").Value,
+                        skycode = e.aElement.Attribute("skycode").Value,
+                        skytext = e.aElement.Attribute("skytext").Value,
+                        date = e.aElement.Attribute("date").Value,
+                        day = e.aElement.Attribute("day").Value,
+                        shortday = e.aElement.Attribute("shortday").Value,
+                        observationtime = e.aElement.Attribute("observationtime").Value,
+                        observationpoint = e.aElement.Attribute("observationpoint").Value,
+                        feelslike = e.aElement.Attribute("feelslike").Value,
+                        humidity = e.aElement.Attribute("humidity").Value,
+                        windspeed = e.aElement.Attribute("windspeed").Value,
+                        winddisplay = e.aElement.Attribute("winddisplay").Value
                     });
 
                     // Only the first "weather" element is shown; with none, the current panel
