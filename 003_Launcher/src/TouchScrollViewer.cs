@@ -20,7 +20,6 @@ namespace Launcher.Extensions
         {
             base.OnPreviewMouseLeftButtonDown(e);
             _startPoint = e.GetPosition(this);
-            _startOffset = HorizontalOffset;
             _isPressed = true;
             _isDragging = false;
         }
@@ -32,9 +31,12 @@ namespace Launcher.Extensions
             Point point = e.GetPosition(this);
             if (!_isDragging && !point.IsCloseTo(_startPoint))
             {
-                // Taking the capture from the pressed shortcut cancels its click.
+                // Taking the capture from the pressed shortcut cancels its click. The drag starts
+                // from here, after the pressed shortcut may have scrolled itself into view.
                 _isDragging = true;
                 CaptureMouse();
+                _startPoint = point;
+                _startOffset = HorizontalOffset;
             }
             if (_isDragging)
             {
