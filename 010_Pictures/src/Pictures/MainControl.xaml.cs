@@ -57,7 +57,8 @@ namespace Pictures
             string windType = _settingsManager.GetSetting("windType");
             string state = _settingsManager.GetSetting("state");
             
-            // The saved interval is taken first, since the replay below saves it again.
+            // The saved interval is taken here: the first launch skips the branch below that
+            // reads it, and the replay's completion handler saves every setting.
             if (!string.IsNullOrEmpty(interval1))
                 _interval = interval1;
 
