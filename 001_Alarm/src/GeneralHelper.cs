@@ -25,6 +25,7 @@ namespace Alarm
             }
 
             var aClient = new System.Net.WebClient();
+            System.IO.StreamReader aReader = null;
 
             if (Proxy != null) {
                 aClient.Proxy = Proxy;
@@ -34,25 +35,32 @@ namespace Alarm
 
             try
             {
-                var aReader = new System.IO.StreamReader(aClient.OpenRead(url));
+                aReader = new System.IO.StreamReader(aClient.OpenRead(url));
                 string xmlHeaderLine = aReader.ReadLine();
 
                 // An empty body makes ReadLine return null, so this throws and the method returns
                 // empty text.
                 if (xmlHeaderLine.Contains("encoding"))
                 {
-                    // Skips the 10 characters of "encoding=" plus the opening quote, so
-                    // encoding="utf-8" leaves utf-8 and the text after it up to the next quote.
-                    string aArg = xmlHeaderLine.Substring(xmlHeaderLine.IndexOf("encoding") + 10);
-                    aArg = aArg.Substring(0, aArg.IndexOf('"'));
+                    // Skips "encoding", the equals sign, any spaces and the opening quote, double or
+                    // single, so encoding="utf-8" leaves utf-8 and the text after it up to the next
+                    // quote. The encoding is looked up before the second download, so an unknown
+                    // name leaves no stream open.
+                    string aArg = xmlHeaderLine.Substring(xmlHeaderLine.IndexOf("encoding") + 8).TrimStart(' ', '=', '"', '\'');
+                    Encoding aEncoding = Encoding.GetEncoding(aArg.Substring(0, aArg.IndexOfAny(new[] { '"', '\'' })));
 
                     aReader.Close();
 
                     // Downloads the address a second time so the whole body is decoded with the
                     // declared encoding; the first line is dropped because the new reader returns
                     // it again.
-                    aReader = new System.IO.StreamReader(aClient.OpenRead(url), Encoding.GetEncoding(aArg));
+                    aReader = new System.IO.StreamReader(aClient.OpenRead(url), aEncoding);
                     xmlHeaderLine = "";
+                }
+                else if (!aReader.EndOfStream)
+                {
+                    // Puts back the line break that ReadLine took off the first line.
+                    xmlHeaderLine += "\n";
                 }
 
                 return xmlHeaderLine + aReader.ReadToEnd();
@@ -60,6 +68,12 @@ namespace Alarm
             catch (Exception)
             {
                 return string.Empty;
+            }
+            finally
+            {
+                // Closing the reader closes the response stream.
+                if (aReader != null) aReader.Close();
+                aClient.Dispose();
             }
         }
     }

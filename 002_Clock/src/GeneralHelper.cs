@@ -21,6 +21,7 @@ namespace Clock
             }
 
             WebClient webClient = new WebClient();
+            StreamReader streamReader = null;
 
             if (Proxy != null)
             {
@@ -31,25 +32,37 @@ namespace Clock
 
             try
             {
-                StreamReader streamReader = new StreamReader(webClient.OpenRead(url));
+                streamReader = new StreamReader(webClient.OpenRead(url));
                 string inputLine = streamReader.ReadLine();
                 // If the first line declares an encoding, the URL is requested again and decoded
-                // with it. The offset of 10 skips past `encoding="`.
+                // with it. The name starts past `encoding`, the equals sign, any spaces and the
+                // opening quote, double or single.
                 if (inputLine.Contains("encoding"))
                 {
-                    string encoding = inputLine.Substring(inputLine.IndexOf("encoding") + 10);
-                    encoding = encoding.Substring(0, encoding.IndexOf('"'));
+                    string encoding = inputLine.Substring(inputLine.IndexOf("encoding") + 8).TrimStart(' ', '=', '"', '\'');
+                    Encoding declared = Encoding.GetEncoding(encoding.Substring(0, encoding.IndexOfAny(new[] { '"', '\'' })));
                     streamReader.Close();
-                    streamReader = new StreamReader(webClient.OpenRead(url), Encoding.GetEncoding(encoding));
+                    streamReader = new StreamReader(webClient.OpenRead(url), declared);
                     // The first line is dropped after the reopen because the new reader reads it
                     // again.
                     inputLine = "";
+                }
+                else if (!streamReader.EndOfStream)
+                {
+                    // Puts back the line break that ReadLine took off the first line.
+                    inputLine += "\n";
                 }
                 return (inputLine + streamReader.ReadToEnd());
             }
             catch (Exception)
             {
                 return string.Empty;
+            }
+            finally
+            {
+                // Closing the reader closes the response stream.
+                if (streamReader != null) streamReader.Close();
+                webClient.Dispose();
             }
         }
     }

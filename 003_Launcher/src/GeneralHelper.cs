@@ -28,6 +28,7 @@ namespace Launcher
                 return String.Empty;
 
             var wc = new WebClient();
+            StreamReader sr = null;
 
             if (Proxy != null)
                 wc.Proxy = Proxy;
@@ -38,19 +39,24 @@ namespace Launcher
                 "(compatible; MSIE 8.0; Windows NT 5.1;)";
             try
             {
-                var sr = new StreamReader(wc.OpenRead(url));
+                sr = new StreamReader(wc.OpenRead(url));
                 var firstline = sr.ReadLine();
 
                 // Only the first line is checked for an XML encoding declaration; if one is found,
                 // the source is read a second time with that encoding.
                 if (firstline.Contains("encoding"))
                 {
-                    //skip past the 10 characters of encoding="
-                    var encoding = firstline.Substring(firstline.IndexOf("encoding") + 10);
-                    encoding = encoding.Substring(0, encoding.IndexOf('"'));
+                    //skip past encoding, the equals sign, any spaces and the opening quote, double or single
+                    var encoding = firstline.Substring(firstline.IndexOf("encoding") + 8).TrimStart(' ', '=', '"', '\'');
+                    var declared = System.Text.Encoding.GetEncoding(encoding.Substring(0, encoding.IndexOfAny(new[] { '"', '\'' })));
                     sr.Close();
-                    sr = new StreamReader(wc.OpenRead(url), System.Text.Encoding.GetEncoding(encoding));
+                    sr = new StreamReader(wc.OpenRead(url), declared);
                     firstline = "";
+                }
+                else if (!sr.EndOfStream)
+                {
+                    // Puts back the line break that ReadLine took off the first line.
+                    firstline += "\n";
                 }
 
                 // When no declaration was found, the first line has already been consumed and must
@@ -64,6 +70,12 @@ namespace Launcher
                 // Any network, read or decoding failure returns an empty string, so callers cannot
                 // tell it apart from an empty document.
                 return String.Empty;
+            }
+            finally
+            {
+                // Closing the reader closes the response stream, on the error path too.
+                if (sr != null) sr.Close();
+                wc.Dispose();
             }
         }
     }
