@@ -123,8 +123,9 @@ namespace Clock
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             _settingsManager.ID = this;
-            // The tick handler is attached here, not in Load, so repeated Refresh calls add no
-            // duplicate handlers. A second Loaded event would still add another.
+            // The tick handlers are attached here, not in Load, so repeated Refresh calls add no
+            // duplicate handlers; removing them first keeps one each when Loaded is raised again.
+            DotsTimer.Tick -= new System.EventHandler(DotsTimer_Tick);
             DotsTimer.Tick += new System.EventHandler(DotsTimer_Tick);
             DotsTimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
 
@@ -162,6 +163,7 @@ namespace Clock
             {
             }
 
+            ClockTimer.Tick -= new System.EventHandler(ClockTimer_Tick);
             ClockTimer.Tick += new System.EventHandler(ClockTimer_Tick);
             ClockTimer.Interval = new TimeSpan(0, 0, 0, 1, 0);
             ClockTimer.Start();

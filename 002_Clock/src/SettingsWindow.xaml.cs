@@ -180,11 +180,6 @@ namespace Clock
                 Format24_rdbtn.IsChecked = true;
             }
 
-            if (!string.IsNullOrEmpty(comment))
-            {
-                Comment_txtbx.Text = comment;
-            }
-
             // The time zone picker and label box are only editable while another time zone is in
             // use; the checkbox click handler keeps this in step afterwards.
             if (!string.IsNullOrEmpty(nonsystime) && nonsystime == "1")
@@ -218,11 +213,16 @@ namespace Clock
 
                 if (tZ.Id == timezone)
                 {
-                    // Selecting by text raises SelectionChanged, which overwrites the label box
-                    // with the zone's display name after the saved comment was loaded.
+                    // Selecting by text raises SelectionChanged, which puts the zone's display
+                    // name in the label box; a saved label replaces it below.
                     TimeZone_cbbx.Text = tZ.DisplayName;
                 }
 
+            }
+
+            if (!string.IsNullOrEmpty(comment))
+            {
+                Comment_txtbx.Text = comment;
             }
 
             if (!string.IsNullOrEmpty(dateFormat))
