@@ -38,8 +38,8 @@ public static class Extensions
             notOverItem = true;
             //get child item
             var item = (Controls.ListBoxItem)listbox.ItemContainerGenerator.ContainerFromIndex(i);
-            //check if the item is clicked
-            if (item.IsMouseOverTarget(getPosition))
+            //check if the item is clicked; an item scrolled out of a virtualizing list has no container
+            if (item != null && item.IsMouseOverTarget(getPosition))
             {
                 index = i;
                 notOverItem = false;
@@ -260,10 +260,14 @@ public static class Extensions
             return (Windows.FrameworkElement)element;
         }
 
-        if (Media.VisualTreeHelper.GetChildrenCount(element) > 0)
+        for (int i = 0; i < Media.VisualTreeHelper.GetChildrenCount(element); ++i)
         {
-            // Descends only through the first child at each level, so siblings are never searched.
-            return TryFindChild(Media.VisualTreeHelper.GetChild(element, 0), name);
+            // Depth-first search over all children; the first match in visual order wins.
+            var child = TryFindChild(Media.VisualTreeHelper.GetChild(element, i), name);
+            if (child != null)
+            {
+                return child;
+            }
         }
 
         return null;

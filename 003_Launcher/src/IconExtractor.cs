@@ -17,6 +17,11 @@ namespace Launcher
         [DllImport("Shell32.dll", EntryPoint = "SHGetFileInfo")]
         public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
         /// <summary>
+        /// Frees the icon handle that SHGetFileInfo returns
+        /// </summary>
+        [DllImport("User32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+        /// <summary>
         /// Needed call when trying to fetch something from shell32.dll
         /// </summary>
         public struct SHFILEINFO
@@ -67,6 +72,9 @@ namespace Launcher
             // catch.
             Icon res = Icon.FromHandle(shinfo.hIcon);
             Bitmap bitmap = res.ToBitmap();
+            // The bitmap is a copy, so the icon and the shell's handle are freed here.
+            res.Dispose();
+            DestroyIcon(shinfo.hIcon);
             GC.Collect();
             BitmapImage bmpImage = new BitmapImage();
             System.IO.MemoryStream mem = new System.IO.MemoryStream();
@@ -85,6 +93,7 @@ namespace Launcher
             bmpImage.StreamSource.Dispose();
             mem.Dispose();
             mem = null;
+            bitmap.Dispose();
             GC.Collect();
             return bmpImage;
         }

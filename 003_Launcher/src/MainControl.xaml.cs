@@ -40,11 +40,12 @@ namespace Launcher
         System.Xml.Linq.XDocument doc = new System.Xml.Linq.XDocument();
         private void GetItems()
         {
+            string path = null;
             try
             {
                 // There is one data file per tile, named after the settings ID. The path is built
                 // by plain concatenation, so SettingsFolder must already end with a separator.
-                string path = _settingsManager.SettingsFolder + "launcher\\" + _settingsManager.ID + ".data";
+                path = _settingsManager.SettingsFolder + "launcher\\" + _settingsManager.ID + ".data";
                 if (!Directory.Exists(_settingsManager.SettingsFolder + "launcher\\"))
                 {
                     Directory.CreateDirectory(_settingsManager.SettingsFolder + "launcher\\");
@@ -72,7 +73,10 @@ namespace Launcher
             }
             catch
             {
-
+                // A data file that cannot be read is copied to .bak, so the next save here or in
+                // the settings window, which rewrites the file from its list, does not lose its
+                // entries.
+                try { File.Copy(path, path + ".bak", true); } catch { }
             }
 
             // Every Item needs label, icon and cmd attributes, because each one is read through
