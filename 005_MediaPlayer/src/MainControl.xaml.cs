@@ -406,9 +406,12 @@ namespace MediaPlayer
                 else
                     StatusCurrent_txtbk.Text = mediaPlayer_ctrl.Position.Minutes.ToString("00") + ":" + mediaPlayer_ctrl.Position.Seconds.ToString("00");
 
-                // The total shows minutes:seconds only, so any hours in the duration are not
-                // shown.
-                StatusTotal_txtbk.Text = mediaPlayer_ctrl.NaturalDuration.TimeSpan.Minutes.ToString("00") + ":" + mediaPlayer_ctrl.NaturalDuration.TimeSpan.Seconds.ToString("00");
+                // Like the position, the total shows hours:minutes from an hour up and
+                // minutes:seconds below.
+                if (mediaPlayer_ctrl.NaturalDuration.TimeSpan.Hours > 0)
+                    StatusTotal_txtbk.Text = mediaPlayer_ctrl.NaturalDuration.TimeSpan.Hours.ToString("00") + ":" + mediaPlayer_ctrl.NaturalDuration.TimeSpan.Minutes.ToString("00");
+                else
+                    StatusTotal_txtbk.Text = mediaPlayer_ctrl.NaturalDuration.TimeSpan.Minutes.ToString("00") + ":" + mediaPlayer_ctrl.NaturalDuration.TimeSpan.Seconds.ToString("00");
             }
             catch
             {
