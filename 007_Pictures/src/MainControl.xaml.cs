@@ -73,7 +73,9 @@ namespace Pictures
             index = 0;
             new System.Threading.Thread(delegate()
             {
-                _picList.Clear();
+                // The list is built apart and handed to the UI thread when complete, so ticks
+                // during the scan keep reading the old one.
+                List<string> picList = new List<string>();
                 // Removing the handler before adding it keeps one TimerTick subscription however
                 // often Load runs.
                 timer.Tick -= new EventHandler(TimerTick);
@@ -139,10 +141,10 @@ namespace Pictures
                     // The match is on the path's ending, without a dot, in any case, so
                     // "photo.JPG" and a file named "xjpg" both qualify, while ".jpeg" files do
                     // not.
-                    foreach (string img in Directory.GetFiles(p, "*.*", SearchOption.AllDirectories)
+                    foreach (string img in GetFilesOfReadableFolders(p)
                         .Where(x => (x.ToLower().EndsWith("jpg") || x.ToLower().EndsWith("png"))))
                     {
-                        _picList.Add(img);
+                        picList.Add(img);
                     }
                 }
                 else
@@ -150,7 +152,7 @@ namespace Pictures
                     foreach (string img in Directory.GetFiles(p, "*.*")
                     .Where(x => (x.ToLower().EndsWith("jpg") || x.ToLower().EndsWith("png"))))
                     {
-                        _picList.Add(img);
+                        picList.Add(img);
                     }
                 }
 
@@ -171,12 +173,34 @@ namespace Pictures
                     _isRandom = false;
                 }
                 
-                if (_picList.Count > 0)
+                Dispatcher.Invoke(new Action(delegate()
+                {
+                    _picList = picList;
+                    index = 0;
+                }), null);
+
+                if (picList.Count > 0)
                 {
                     // The first picture goes into Pic2, the bottom image that stays in view.
-                    LoadPicture(_picList[index], Pic2);
+                    LoadPicture(picList[0], Pic2);
                 }
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Files of the folder and of all its subfolders; a folder that cannot be read is
+        /// skipped with its subtree.
+        /// </summary>
+        private static IEnumerable<string> GetFilesOfReadableFolders(string folder)
+        {
+            try
+            {
+                return Directory.GetFiles(folder).Concat(Directory.GetDirectories(folder).SelectMany(GetFilesOfReadableFolders)).ToList();
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return Enumerable.Empty<string>();
+            }
         }
 
         /// <summary>
@@ -246,12 +270,14 @@ namespace Pictures
                 }
             }
 
+            // The path is taken here on the UI thread, which alone reads and replaces the list.
+            string path = _picList.Count > 0 ? _picList[index] : null;
             new System.Threading.Thread(delegate()
             {
-                if (_picList.Count <= 0)
+                if (path == null)
                     return;
                     // The next picture goes into Pic1 before the slide starts.
-                    LoadPicture(_picList[index], Pic1);
+                    LoadPicture(path, Pic1);
                     this.Dispatcher.Invoke(new Action(delegate()
                     {
                         System.Windows.Media.Animation.Storyboard anim = (System.Windows.Media.Animation.Storyboard)Resources["Anim"];

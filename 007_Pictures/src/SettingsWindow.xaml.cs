@@ -48,6 +48,7 @@ namespace Pictures
                     MessageBox.Show("The source folder does not exist. Make sure that the correct path is given.", "Error");
                 }
             }
+            f.Dispose();
         }
 
         /// <summary>
