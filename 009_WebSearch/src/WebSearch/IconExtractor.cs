@@ -44,6 +44,9 @@ namespace WebSearch
             int cbFileInfo,
             uint uFlags);
 
+        [DllImport("User32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>
         /// Returns file name of saved icon
         /// </summary>
@@ -61,20 +64,24 @@ namespace WebSearch
             // this.
             Icon icon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
             var bitmap = icon.ToBitmap();
+            // The bitmap is a copy, so the icon and the shell's handle are freed here.
+            icon.Dispose();
+            DestroyIcon(shinfo.hIcon);
             GC.Collect();
             GC.Collect();
             string filename = "";
             if (saveToFile)
             {
-                // The name is random and has no extension, so two entries loading at once are
-                // unlikely to overwrite each other's file.
-                filename = new Random().Next(0, 1000000000) + "_";
+                // The name is unique and has no extension, so two entries loading at once do not
+                // overwrite each other's file.
+                filename = Guid.NewGuid().ToString("N") + "_";
                 if (!Directory.Exists(Path.GetTempPath() + "56DQ5F5QS83\\"))
                 {
                     Directory.CreateDirectory(Path.GetTempPath() + "56DQ5F5QS83\\");
                 }
                 bitmap.Save(Path.GetTempPath() + "56DQ5F5QS83\\" + filename, System.Drawing.Imaging.ImageFormat.Png);
             }
+            bitmap.Dispose();
             // Returns an empty string when saveToFile is false, because nothing was written.
             return filename;
         }
@@ -90,6 +97,8 @@ namespace WebSearch
 
             Icon icon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
             var bitmap = icon.ToBitmap();
+            icon.Dispose();
+            DestroyIcon(shinfo.hIcon);
             GC.Collect();
 
             var img = new BitmapImage();
@@ -110,6 +119,7 @@ namespace WebSearch
             img.StreamSource.Dispose();
             ms.Dispose();
             ms = null;
+            bitmap.Dispose();
             GC.Collect();
             return img;
         }
