@@ -63,12 +63,12 @@ namespace Pictures
                 _interval = interval1;
 
             // State "1" means the week view was showing when settings were last saved; replaying
-            // the slide restores it. Its completion handler saves settings again.
+            // the slide at start-up restores it. Its completion handler saves settings again.
             if (!string.IsNullOrEmpty(state))
             {
                 _state = state;
 
-                if (state == "1")
+                if (state == "1" && isFisrtLaunch)
                 {
                     Storyboard anim = (Storyboard)Resources["SwitchAnim"];
                     anim.Begin();

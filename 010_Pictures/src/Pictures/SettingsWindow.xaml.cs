@@ -200,8 +200,10 @@ namespace Pictures
             // The query is read here on the UI thread, because the worker thread must not touch
             // the text box.
             string query = this.Location_txtbx.Text;
+            // One search runs at a time, so a later one waits instead of sharing the result list
+            // and the popup with an earlier one still running.
             ThreadStart start = delegate {
-                this.GetLocations(query);
+                lock (this.locations) this.GetLocations(query);
             };
             Thread thread = new Thread(start);
             // The worker thread runs as STA. It only reaches the controls through
@@ -254,11 +256,13 @@ namespace Pictures
             }
             else
             {
-                // With no results, the popup closes rather than showing an empty list.
+                // With no results, the popup closes rather than showing an empty list. Once more
+                // has been typed, the popup and the countdown belong to the newer search.
                 this.SearchPopup.Dispatcher.Invoke(new Action(delegate {
+                    if (query != this.Location_txtbx.Text) return;
                     this.SearchPopup.Visibility = Visibility.Hidden;
+                    this.searchDelayTimer.Stop();
                 }), new object[0]);
-                this.searchDelayTimer.Stop();
             }
             // The loading text is hidden whether or not results were found.
             this.LoaderProgress_txtblck.Dispatcher.Invoke(new Action(delegate {
