@@ -41,6 +41,7 @@ namespace MetroSidebarTile
             RegistryKey folderRegistry = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
             appDataFolder = folderRegistry.GetValue("AppData").ToString();
             appDataFolder = folderRegistry.GetValue("AppData").ToString() + "\\MetroSidebar\\";
+            folderRegistry.Close();
             if (!Directory.Exists(appDataFolder)) Directory.CreateDirectory(appDataFolder);
             return appDataFolder;
         }
