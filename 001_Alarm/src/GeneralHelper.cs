@@ -72,7 +72,9 @@ namespace Alarm
             finally
             {
                 // Closing the reader closes the response stream.
-                if (aReader != null) aReader.Close();
+                if (aReader != null) {
+                    aReader.Close();
+                }
                 aClient.Dispose();
             }
         }

@@ -61,7 +61,10 @@ namespace Clock
             finally
             {
                 // Closing the reader closes the response stream.
-                if (streamReader != null) streamReader.Close();
+                if (streamReader != null)
+                {
+                    streamReader.Close();
+                }
                 webClient.Dispose();
             }
         }

@@ -259,9 +259,11 @@ namespace Pictures
                 // With no results, the popup closes rather than showing an empty list. Once more
                 // has been typed, the popup and the countdown belong to the newer search.
                 this.SearchPopup.Dispatcher.Invoke(new Action(delegate {
-                    if (query != this.Location_txtbx.Text) return;
-                    this.SearchPopup.Visibility = Visibility.Hidden;
-                    this.searchDelayTimer.Stop();
+                    if (query == this.Location_txtbx.Text)
+                    {
+                        this.SearchPopup.Visibility = Visibility.Hidden;
+                        this.searchDelayTimer.Stop();
+                    }
                 }), new object[0]);
             }
             // The loading text is hidden whether or not results were found.
