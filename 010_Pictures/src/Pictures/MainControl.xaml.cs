@@ -32,7 +32,7 @@ namespace Pictures
         string _windType = "kmh";
         string url = "http://weather.service.msn.com/data.aspx?src=vista&weadegreetype={0}&culture=&wealocations={1}";
         XDocument doc = new XDocument();
-        bool isFisrtLaunch = true;
+        bool isFirstLaunch = true;
         bool _isLoaded = false;
         string _state = "0";
         bool isAnimStarted = false;
@@ -50,8 +50,8 @@ namespace Pictures
 
         public void Load()
         {
-            string location1 = _settingsManager.GetSetting("location");
-            string interval1 = _settingsManager.GetSetting("interval");
+            string location = _settingsManager.GetSetting("location");
+            string interval = _settingsManager.GetSetting("interval");
             string locationCode = _settingsManager.GetSetting("locationCode");
             string degreeType = _settingsManager.GetSetting("degreeType");
             string windType = _settingsManager.GetSetting("windType");
@@ -59,8 +59,8 @@ namespace Pictures
             
             // The saved interval is taken here: the first launch skips the branch below that
             // reads it, and the replay's completion handler saves every setting.
-            if (!string.IsNullOrEmpty(interval1))
-                _interval = interval1;
+            if (!string.IsNullOrEmpty(interval))
+                _interval = interval;
 
             // State "1" means the week view was showing when settings were last saved; replaying
             // the slide at start-up restores it. Its completion handler saves settings again.
@@ -68,16 +68,16 @@ namespace Pictures
             {
                 _state = state;
 
-                if (state == "1" && isFisrtLaunch)
+                if (state == "1" && isFirstLaunch)
                 {
                     Storyboard anim = (Storyboard)Resources["SwitchAnim"];
                     anim.Begin();
                 }
             }
 
-            if (!string.IsNullOrEmpty(location1))
+            if (!string.IsNullOrEmpty(location))
             {
-                _location = location1;
+                _location = location;
             }
 
             if (!string.IsNullOrEmpty(locationCode))
@@ -98,18 +98,18 @@ namespace Pictures
             // The first call reads the cached copy written on an earlier run so the tile has
             // content at start-up, then sets a two-second interval so the next tick fetches live
             // data. Later ticks use the saved interval in minutes.
-            if (!isFisrtLaunch)
+            if (!isFirstLaunch)
             {
 
-                if (!string.IsNullOrEmpty(interval1))
+                if (!string.IsNullOrEmpty(interval))
                 {
-                    _interval = interval1;
+                    _interval = interval;
 
                     try
                     {
                         // A non-numeric saved interval makes Convert.ToInt32 throw, and the catch
                         // falls back to five minutes.
-                        timer.Interval = TimeSpan.FromMinutes(Convert.ToInt32(interval1));
+                        timer.Interval = TimeSpan.FromMinutes(Convert.ToInt32(interval));
                     }
                     catch
                     {
@@ -140,7 +140,7 @@ namespace Pictures
                 }
 
                 timer.Interval = TimeSpan.FromSeconds(2);
-                isFisrtLaunch = false;
+                isFirstLaunch = false;
 
 
             }
@@ -285,17 +285,17 @@ namespace Pictures
                         shortday = x.Attribute("shortday").Value
                     });
 
-                    foreach (var type2 in result)
+                    foreach (var forecast in result)
                     {
 
                         // The forecast entry whose date matches the current observation fills
                         // today's min/max; every other entry becomes a day tile in the week view.
-                        if (type2.date == currentWeather.date)
+                        if (forecast.date == currentWeather.date)
                         {
                             MinMax_txtbk.Dispatcher.Invoke(new Action(() =>
                             {
-                                BigToday_txtbk.Text = type2.h.ToString() + "°/" + type2.l.ToString() + "° " + type2.text;
-                                MinMax_txtbk.Text = type2.h.ToString() + "°/" + type2.l.ToString() + "°";
+                                BigToday_txtbk.Text = forecast.h + "°/" + forecast.l + "° " + forecast.text;
+                                MinMax_txtbk.Text = forecast.h + "°/" + forecast.l + "°";
 
                             }));
 
@@ -309,16 +309,16 @@ namespace Pictures
                                 // in the large view.
                                 if (!isfirstday)
                                 {
-                                    BigTomorrow_txtbk.Text = type2.h.ToString() + "°/" + type2.l.ToString() + "° " + type2.text;
+                                    BigTomorrow_txtbk.Text = forecast.h + "°/" + forecast.l + "° " + forecast.text;
                                     isfirstday = true;
                                 }
 
                                 WeeklyWeatherControl weatherWeek = new WeeklyWeatherControl();
 
-                                weatherWeek.Icon_img.Source = new BitmapImage(new Uri(_settingsManager.Path + "icons\\" + type2.skycode + ".png", UriKind.Absolute));
-                                weatherWeek.Name_txtbk.Text = type2.shortday;
-                                weatherWeek.MinMax_txtbk.Text = type2.h.ToString() + "°/" + type2.l.ToString() + "°";
-                                weatherWeek.ToolTip = type2.day + "\n" + type2.date;
+                                weatherWeek.Icon_img.Source = new BitmapImage(new Uri(_settingsManager.Path + "icons\\" + forecast.skycode + ".png", UriKind.Absolute));
+                                weatherWeek.Name_txtbk.Text = forecast.shortday;
+                                weatherWeek.MinMax_txtbk.Text = forecast.h + "°/" + forecast.l + "°";
+                                weatherWeek.ToolTip = forecast.day + "\n" + forecast.date;
 
                                 WeeklyView_stkpnl.Children.Add(weatherWeek);
                             }));
@@ -643,8 +643,8 @@ namespace Pictures
             // after the fade-in completes.
             if (!isAnimStarted)
             {
-                Storyboard anim3 = (Storyboard)Resources["ResizingAnim"];
-                anim3.Begin();
+                Storyboard anim = (Storyboard)Resources["ResizingAnim"];
+                anim.Begin();
                 isAnimStarted = true;
             }
         }
@@ -666,8 +666,8 @@ namespace Pictures
                 Large_grd.Visibility = Visibility.Hidden;
             }
 
-            Storyboard anim3 = (Storyboard)Resources["ResizingAnim2"];
-            anim3.Begin();
+            Storyboard anim = (Storyboard)Resources["ResizingAnim2"];
+            anim.Begin();
         }
 
         private void Storyboard_Completed_2(object sender, EventArgs e)

@@ -241,7 +241,7 @@ namespace Pictures
             {
                 this.SearchResultBox.Dispatcher.Invoke(new Action(delegate {
                     this.SearchResultBox.Items.Clear();
-                }), new object[0]);
+                }));
                 foreach (LocationData location in this.locations)
                 {
                     // CityText and CodeText feed the item template. The template puts the code in
@@ -251,7 +251,7 @@ namespace Pictures
                         location.CodeText = location.Code;
                         location.CountryText = location.Country;
                         this.SearchResultBox.Items.Add(location);
-                    }), new object[0]);
+                    }));
                 }
             }
             else
@@ -264,12 +264,12 @@ namespace Pictures
                         this.SearchPopup.Visibility = Visibility.Hidden;
                         this.searchDelayTimer.Stop();
                     }
-                }), new object[0]);
+                }));
             }
             // The loading text is hidden whether or not results were found.
             this.LoaderProgress_txtblck.Dispatcher.Invoke(new Action(delegate {
                 this.LoaderProgress_txtblck.Visibility = Visibility.Hidden;
-            }), new object[0]);
+            }));
         }
 
         private void ItemMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -375,11 +375,11 @@ namespace Pictures
     {
         public UserControl MainControl()
         {
-            return (new global::Pictures.MainControl());
+            return new MainControl();
         }
         public Window SettingsWindow()
         {
-            return (new global::Pictures.SettingsWindow());
+            return new SettingsWindow();
         }
         public int Height()
         {
