@@ -58,7 +58,7 @@ namespace WebSearch
             IntPtr hImgSmall = SHGetFileInfo(file,
                 0,
                 ref shinfo,
-                (int)Marshal.SizeOf(shinfo),
+                Marshal.SizeOf(shinfo),
                 SHGFI_ICON);
             // If the shell found no icon, hIcon stays zero and FromHandle throws. Callers catch
             // this.
@@ -92,7 +92,7 @@ namespace WebSearch
             IntPtr hImgSmall = SHGetFileInfo(file,
                 0,
                 ref shinfo,
-                (int)Marshal.SizeOf(shinfo),
+                Marshal.SizeOf(shinfo),
                 SHGFI_ICON);
 
             Icon icon = System.Drawing.Icon.FromHandle(shinfo.hIcon);

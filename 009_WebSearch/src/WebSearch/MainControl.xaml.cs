@@ -173,12 +173,11 @@ namespace WebSearch
                 search_btn.Visibility = Visibility.Visible;
                 cancel_btn.Visibility = Visibility.Hidden;
                Items_stkpnl.Children.Clear();
-               Items_stkpnl.Children.Clear();
                // Clearing the box stops any running search. The try covers the case where no
                // search has started yet.
                try
                {
-                  uMainThread.Abort();
+                  searchThread.Abort();
                }
                catch { }
                // Only a maximized tile goes back to Normal; the recorded height is 0 before any Maximize.
@@ -196,7 +195,7 @@ namespace WebSearch
             Items_stkpnl.Children.Clear();
             StartSearch();
         }
-        Thread uMainThread;
+        Thread searchThread;
 
         private void me_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -224,18 +223,18 @@ namespace WebSearch
             // captures the query once, so later typing does not change a search already running.
             this.Dispatcher.Invoke(new System.Action(() => { key = this.Search_txtbx.Text; }));
             // Any earlier search is aborted before a new one starts. The try covers the first
-            // call, when uMainThread is still null.
-            try { uMainThread.Abort(); }
+            // call, when searchThread is still null.
+            try { searchThread.Abort(); }
             catch { }
-            uMainThread = new Thread(new ThreadStart(() =>
+            searchThread = new Thread(new ThreadStart(() =>
             {
-                string flag = "";
+                string scope = "";
                 // The scope is read from the menu label, so the comparisons below only match if
                 // the RadioButton Content strings stay exactly Everywhere, Programs, Files and
                 // Web.
-                this.Dispatcher.Invoke(new System.Action(() => { flag = this.Menu_txtblc.Text; }));
+                this.Dispatcher.Invoke(new System.Action(() => { scope = this.Menu_txtblc.Text; }));
                 StringBuilder sb = new StringBuilder(260);
-                if (flag == "Everywhere")
+                if (scope == "Everywhere")
                 {
                     // In Everywhere scope the web-search item is added first, so it heads the list
                     // before any file results.
@@ -245,7 +244,7 @@ namespace WebSearch
                     sb.Append((System.IO.Path.GetPathRoot(Environment.SystemDirectory)));
                     DirSearch(sb.ToString(), key, false, false);
                 }
-                if (flag == "Programs")
+                if (scope == "Programs")
                 {
                     sb.Clear();
                     // 0x0017 is the CSIDL for the common Start menu Programs folder. The buffer
@@ -253,18 +252,18 @@ namespace WebSearch
                     SHGetSpecialFolderPath(IntPtr.Zero, sb, 0x0017, false);
                     DirSearch(sb.ToString(), key, true,false);
                 }
-                if (flag == "Files")
+                if (scope == "Files")
                 {
                     sb.Clear();
                     sb.Append((System.IO.Path.GetPathRoot(Environment.SystemDirectory)));
                     DirSearch(sb.ToString(), key, false, true);
                 }
-                if (flag == "Web")
+                if (scope == "Web")
                 {
                     this.Dispatcher.Invoke(new System.Action(() => { var i = new BingSearch.SearchItem(this._settingsManager.Path + "web.html", new System.Action(() => { VisitWeb(); }), true, false); this.Items_stkpnl.Children.Add(i); }));
                 }
             }));
-            uMainThread.Start();
+            searchThread.Start();
         }
 
         private void SearchFiles(string dir, string key, bool isPrograms)
@@ -294,7 +293,7 @@ namespace WebSearch
                                     BingSearch.SearchItem item = new BingSearch.SearchItem(f, new System.Action(() => { try { Process.Start(f); }catch {} }), false,isPrograms);
                                     Items_stkpnl.Children.Add(item);
                                 }
-                                else try { uMainThread.Abort(); } catch { }
+                                else try { searchThread.Abort(); } catch { }
                             }
                             // In Programs scope only files whose name contains ".lnk" become
                             // results. In other scopes every match is added by the block above.
@@ -305,7 +304,7 @@ namespace WebSearch
                                     BingSearch.SearchItem item = new BingSearch.SearchItem(f, new System.Action(() => { try { Process.Start(f); }catch {} }), false, isPrograms);
                                     Items_stkpnl.Children.Add(item);
                                 }
-                                else try { uMainThread.Abort(); } catch { }
+                                else try { searchThread.Abort(); } catch { }
                             }
                         }));
                     }
@@ -323,7 +322,7 @@ namespace WebSearch
                                     BingSearch.SearchItem item = new BingSearch.SearchItem(f, new System.Action(() => { try { Process.Start(f); }catch {}}), false, isPrograms);
                                     Items_stkpnl.Children.Add(item);
                                 }
-                                else try { uMainThread.Abort(); } catch { }
+                                else try { searchThread.Abort(); } catch { }
                             }
                             if (System.IO.Path.GetFileName(f).Contains(".lnk") && isPrograms)
                             {
@@ -332,7 +331,7 @@ namespace WebSearch
                                     BingSearch.SearchItem item = new BingSearch.SearchItem(f, new System.Action(() => { try { Process.Start(f); }catch {} }), false, isPrograms);
                                     Items_stkpnl.Children.Add(item);
                                 }
-                                else try { uMainThread.Abort(); } catch { }
+                                else try { searchThread.Abort(); } catch { }
                             }
                         }));
                     }
@@ -442,7 +441,7 @@ namespace WebSearch
                 Items_stkpnl.Children.Clear();
                 try
                 {
-                    uMainThread.Abort();
+                    searchThread.Abort();
                 }
                 catch { }
                 if (_isExtended)
