@@ -201,15 +201,15 @@ namespace Alarm
         {
 
             
-            string writtenStatus = (string)_settingsManager.GetSetting("status");
-            string writtenTime = (string)_settingsManager.GetSetting("time");
+            string writtenStatus = _settingsManager.GetSetting("status");
+            string writtenTime = _settingsManager.GetSetting("time");
 
-            string writtenTimeFormat = (string)_settingsManager.GetSetting("timeFormat");
-            string writtenAMPM = (string)_settingsManager.GetSetting("ampm");
-            string writtenComment = (string)_settingsManager.GetSetting("comment");
-            string writtenFile = (string)_settingsManager.GetSetting("file");
-            string writtenisCustome = (string)_settingsManager.GetSetting("isCustome");
-            string writtenVolume = (string)_settingsManager.GetSetting("volume");
+            string writtenTimeFormat = _settingsManager.GetSetting("timeFormat");
+            string writtenAMPM = _settingsManager.GetSetting("ampm");
+            string writtenComment = _settingsManager.GetSetting("comment");
+            string writtenFile = _settingsManager.GetSetting("file");
+            string writtenisCustome = _settingsManager.GetSetting("isCustome");
+            string writtenVolume = _settingsManager.GetSetting("volume");
 
             if (!string.IsNullOrEmpty(writtenStatus))
             {
@@ -425,7 +425,6 @@ namespace Alarm
         /// </summary>
         public void HDown()
         {
-            int x = Convert.ToInt32(HourContol_txtblck.Text);
             int i = Convert.ToInt32(HourContol_txtblck.Text) - 1;
 
             //24

@@ -35,7 +35,7 @@ namespace Alarm
                     }
                     else
                     {
-                        return d.Hour; ;
+                        return d.Hour;
                     }
                 }
                 return d.Hour;

@@ -199,8 +199,8 @@ namespace Clock
             {
                 // Converts to UTC and adds the chosen zone's offset. For example, 15:00 UTC plus
                 // -08:00 gives hour 7.
-                hour = ((DateTime)(_dateTime.ToUniversalTime() + baseUtcOffset)).Hour;
-                minute = ((DateTime)(_dateTime.ToUniversalTime() + baseUtcOffset)).Minute;
+                hour = (_dateTime.ToUniversalTime() + baseUtcOffset).Hour;
+                minute = (_dateTime.ToUniversalTime() + baseUtcOffset).Minute;
                 date = (_dateTime.ToUniversalTime().Add(baseUtcOffset)).ToString(_dateFormat);
             }
             else

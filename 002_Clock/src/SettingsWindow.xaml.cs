@@ -207,7 +207,7 @@ namespace Clock
             {
                 ComboBoxItem item = new ComboBoxItem();
                 item.Content = tZ.DisplayName;
-                item.Tag = tZ.Id.ToString();
+                item.Tag = tZ.Id;
 
                 TimeZone_cbbx.Items.Add(item);
 
