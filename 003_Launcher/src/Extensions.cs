@@ -296,7 +296,7 @@ public static class Extensions
                 var item = TryFindFirstChild<T>(Media.VisualTreeHelper.GetChild(element, i));
                 if (item != null)
                 {
-                    return (T)item;
+                    return item;
                 }
             }
         }

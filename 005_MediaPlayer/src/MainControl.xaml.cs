@@ -303,11 +303,11 @@ namespace MediaPlayer
                 // Maps the click X to a percentage of the 244-pixel bar that starts 10 pixels from
                 // the control's left edge. For example, a click at X 132 gives (132 - 10) *
                 // 100 / 244 = 50.
-                double width = ((e.GetPosition((IInputElement)this).X - 10) * 100) / 244;
+                double width = ((e.GetPosition(this).X - 10) * 100) / 244;
                 // Seconds to seek to. For a 200-second track at 50 percent this gives 100. Reading
                 // NaturalDuration.TimeSpan throws when the media has no duration yet, and the
                 // catch below swallows that, so the click does nothing.
-                double sTot = Convert.ToDouble(mediaPlayer_ctrl.NaturalDuration.TimeSpan.TotalSeconds * (width) / 100);
+                double sTot = mediaPlayer_ctrl.NaturalDuration.TimeSpan.TotalSeconds * (width) / 100;
                 // 216000 is 60 * 60 * 60, not the 3600 seconds in an hour. The minute and second
                 // parts below depend on this same value, so change all three together.
                 double tHour = (int)(sTot / 216000);
@@ -325,7 +325,7 @@ namespace MediaPlayer
                     StatusCurrent_txtbk.Text = mediaPlayer_ctrl.Position.Minutes.ToString("00") + ":" + mediaPlayer_ctrl.Position.Seconds.ToString("00");
 
                 // The bar width is taken from the control's left edge minus the 10-pixel margin.
-                ProgressWidth = e.GetPosition((IInputElement)this).X - 10;
+                ProgressWidth = e.GetPosition(this).X - 10;
 
                 DoubleAnimation dblAnim = new DoubleAnimation();
                 dblAnim.To = ProgressWidth;
