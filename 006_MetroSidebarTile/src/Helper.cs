@@ -39,7 +39,6 @@ namespace MetroSidebarTile
             String appDataFolder;
             // CreateSubKey opens the key, or creates it if it does not exist.
             RegistryKey folderRegistry = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            appDataFolder = folderRegistry.GetValue("AppData").ToString();
             appDataFolder = folderRegistry.GetValue("AppData").ToString() + "\\MetroSidebar\\";
             folderRegistry.Close();
             if (!Directory.Exists(appDataFolder)) Directory.CreateDirectory(appDataFolder);

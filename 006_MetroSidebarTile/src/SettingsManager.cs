@@ -182,7 +182,6 @@ namespace MetroSidebarTile
             DoubleAnimation h = new DoubleAnimation(tileCtrl.ActualHeight, GetParentScrollViewer().ActualHeight, new Duration(TimeSpan.FromMilliseconds(200)));
             tileCtrl.BeginAnimation(StackPanel.HeightProperty, h);
 
-            offset = 0;
             // The offset is the sum of the heights of the children above this tile, so its top
             // lands at the viewport top. Example: tiles of 100 and 150 above give 250. Every child
             // must be a UserControl, or the loop cast throws.
@@ -202,8 +201,6 @@ namespace MetroSidebarTile
         }
         private void NormalSize()
         {
-            double offset;
-
             DoubleAnimation offsetAnimation = new DoubleAnimation();
             Storyboard sb = new Storyboard();
 
@@ -219,8 +216,6 @@ namespace MetroSidebarTile
             // If Maximize has not run, _lastHeight is still 0.
             DoubleAnimation h = new DoubleAnimation(tileCtrl.ActualHeight, _lastHeight, new Duration(TimeSpan.FromMilliseconds(200)));
             tileCtrl.BeginAnimation(StackPanel.HeightProperty, h);
-
-            offset = GetParentScrollViewer().VerticalOffset;
 
             offsetAnimation.From = GetParentScrollViewer().VerticalOffset;
             offsetAnimation.To = _lastScrollOffset;
