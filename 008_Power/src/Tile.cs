@@ -14,6 +14,7 @@ namespace Power
 
         public Window SettingsWindow()
         {
+            // No settings window is offered, so this tile returns null.
             return null;
         }
 
@@ -31,7 +32,6 @@ namespace Power
 
         public bool Separator()
         {
-            // No settings window is offered, so this tile returns null.
             return true;
         }
 
