@@ -61,11 +61,10 @@ namespace Launcher
         public static BitmapImage GetIcon(string file)
         {
             /* Load the icon from here */
-            IntPtr hImgSmall;
             SHFILEINFO shinfo = new SHFILEINFO();
 
             // The returned value is not used; the icon handle comes back through shinfo.hIcon.
-            hImgSmall = SHGetFileInfo(file, 0, ref shinfo,
+            SHGetFileInfo(file, 0, ref shinfo,
                 Marshal.SizeOf(shinfo), SHGFI_ICON);
 
             // If the path has no icon, hIcon stays zero and Icon.FromHandle throws, which callers

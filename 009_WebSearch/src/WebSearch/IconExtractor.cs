@@ -55,7 +55,7 @@ namespace WebSearch
             SHFILEINFO shinfo = new SHFILEINFO();
             // Only SHGFI_ICON is passed, so the shell returns its large icon. On success it writes
             // the icon handle into shinfo.hIcon.
-            IntPtr hImgSmall = SHGetFileInfo(file,
+            SHGetFileInfo(file,
                 0,
                 ref shinfo,
                 Marshal.SizeOf(shinfo),
@@ -89,7 +89,7 @@ namespace WebSearch
         public static BitmapImage GetIcon(string file)
         {
             SHFILEINFO shinfo = new SHFILEINFO();
-            IntPtr hImgSmall = SHGetFileInfo(file,
+            SHGetFileInfo(file,
                 0,
                 ref shinfo,
                 Marshal.SizeOf(shinfo),
