@@ -57,8 +57,8 @@ namespace Pictures
             string windType = _settingsManager.GetSetting("windType");
             string state = _settingsManager.GetSetting("state");
             
-            // The saved interval is taken here: the first launch skips the branch below that
-            // reads it, and the replay's completion handler saves every setting.
+            // The saved interval is taken before the replay below, whose completion handler saves
+            // every setting, and on every launch, the first included.
             if (!string.IsNullOrEmpty(interval))
                 _interval = interval;
 
@@ -103,8 +103,6 @@ namespace Pictures
 
                 if (!string.IsNullOrEmpty(interval))
                 {
-                    _interval = interval;
-
                     try
                     {
                         // A non-numeric saved interval makes Convert.ToInt32 throw, and the catch
